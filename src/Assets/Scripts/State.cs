@@ -1,0 +1,6 @@
+public enum State
+{
+	Idle,
+	Moving,
+	Completed
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Wall : MonoBehaviour 
+{
+	public bool middleWall = false;
+}
