@@ -69,6 +69,7 @@ public static class Program
         Frames(30);
         for (int i = 0; i < 600 && !Engine.quit && (Engine.Busy || Object.FindObjectsOfType<Block>().Any(b => b.IsMoving())); i++)
             Engine.Frame();
+        Frames(2);
     }
 
     static void Execute(string[] words)
@@ -180,6 +181,8 @@ public static class Program
                 || go.GetComponent<Button>() is Button b && b.enabled && b.interactable)
             .Select(go => go.name);
         o.WriteLine("  buttons: " + string.Join(", ", buttons));
+        foreach (Finger finger in Object.FindObjectsOfType<Finger>())
+            o.WriteLine("  finger: " + finger.name + " at " + (Vector2)finger.transform.position);
 
         MadLevelGridLayout layout = Object.FindObjectsOfType<MadLevelGridLayout>().FirstOrDefault();
         if (layout != null)
