@@ -63,13 +63,14 @@ public static class Program
         for (int i = 0; i < count && !Engine.quit; i++) Engine.Frame();
     }
 
-    // Runs frames until what the command started has played out.
+    // Runs frames until what the command started has played out: nothing pending for 3 frames.
     static void Settle()
     {
-        Frames(30);
-        for (int i = 0; i < 600 && !Engine.quit && (Engine.Busy || Object.FindObjectsOfType<Block>().Any(b => b.IsMoving())); i++)
+        for (int i = 0, idle = 0; i < 600 && idle < 3 && !Engine.quit; i++)
+        {
             Engine.Frame();
-        Frames(2);
+            idle = Engine.Busy || Object.FindObjectsOfType<Block>().Any(b => b.IsMoving()) ? 0 : idle + 1;
+        }
     }
 
     static void Execute(string[] words)
@@ -197,6 +198,8 @@ public static class Program
         {
             bool hint = game.hintManager.gameObject.activeInHierarchy;
             BoardManager shown = hint ? game.hintManager : game.boardManager;
+            o.WriteLine("  touch effects: " + Object.FindObjectsOfType<AutoRemove>().Length + ", flashing floors: "
+                + Object.FindObjectsOfType<BoardFloor>().Count(f => !f.GetComponent<SpriteRenderer>().color.Equals(Color.white)));
             o.WriteLine(hint ? "  hint board:" : "  board:");
             int width = shown.board.width, height = shown.board.height;
             string[,] cells = new string[width, height];

@@ -238,7 +238,7 @@ public static class Scenes
         game.hintButtonLockedImage = new Sprite { name = "HintLocked" };
         game.hintButtonUnlockedImage = new Sprite { name = "HintUnlocked" };
         game.hintEffect = Inactive(Obj("HintEffect", canvas));
-        game.hintHoldToShow = Label("HintBubble", canvas);
+        game.hintHoldToShow = Label("HintBubble", canvas, "HOLD TO SHOW HINT");
         Obj("HintBubbleImage", game.hintHoldToShow, typeof(Image));
         TimedDisplay bubble = game.hintHoldToShow.gameObject.AddComponent<TimedDisplay>();
         bubble.text = game.hintHoldToShow;
