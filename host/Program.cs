@@ -183,7 +183,8 @@ public static class Program
             .Select(go => go.name);
         o.WriteLine("  buttons: " + string.Join(", ", buttons));
         foreach (Finger finger in Object.FindObjectsOfType<Finger>())
-            o.WriteLine("  finger: " + finger.name + " at " + (Vector2)finger.transform.position);
+            o.WriteLine("  finger: " + finger.name + " at " + finger.transform.position.x.ToString("0.00", CultureInfo.InvariantCulture)
+                + ", " + finger.transform.position.y.ToString("0.00", CultureInfo.InvariantCulture));
 
         MadLevelGridLayout layout = Object.FindObjectsOfType<MadLevelGridLayout>().FirstOrDefault();
         if (layout != null)

@@ -35,11 +35,13 @@ public sealed class GameRun : IDisposable
         return output.ToString();
     }
 
-    // What the last "screen" command printed.
-    public static string LastScreen(string output)
+    // What each "screen" command printed, in order.
+    public static string[] Screens(string output)
     {
-        return output.Substring(output.LastIndexOf("> screen", StringComparison.Ordinal));
+        return output.Split("> screen\n").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
     }
+
+    public static string LastScreen(string output) { return Screens(output).Last(); }
 
     public void Dispose()
     {
