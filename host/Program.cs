@@ -45,6 +45,10 @@ public static class Program
             {
                 output.WriteLine("? " + e.Message);
             }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
         }
         PlayerPrefs.Save();
         return 0;

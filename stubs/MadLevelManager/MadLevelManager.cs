@@ -142,7 +142,7 @@ namespace MadLevelManager
     public class MadLevelIcon : MadSprite
     {
         public MadLevelConfiguration.Level level;
-        public float size = 150;
+        const float size = 150;
 
         public bool locked { get { return MadLevelProfile.IsLocked(level.name); } }
         public bool completed { get { return MadLevelProfile.IsCompleted(level.name); } }
@@ -154,7 +154,7 @@ namespace MadLevelManager
     public class MadLevelGridLayout : MonoBehaviour
     {
         public MadLevelIcon iconTemplate;
-        public int perPage = 12;
+        const int perPage = 12;
 
         readonly List<MadLevelIcon> icons = new List<MadLevelIcon>();
         int page = 1;
@@ -169,7 +169,8 @@ namespace MadLevelManager
                 icon.name = level.name;
                 icon.transform.SetParent(transform);
                 int index = icons.Count % perPage;
-                icon.transform.localPosition = new Vector3(icons.Count / perPage * Screen.width + index % 3 * icon.size, -(index / 3) * icon.size, 0);
+                float size = icon.GetBounds().width;
+                icon.transform.localPosition = new Vector3(icons.Count / perPage * Screen.width + index % 3 * size, -(index / 3) * size, 0);
                 icons.Add(icon);
             }
         }

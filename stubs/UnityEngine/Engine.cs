@@ -11,7 +11,7 @@ namespace UnityEngine
     public static class Engine
     {
         public static TextWriter Out = Console.Out;
-        public static bool building;
+        internal static bool building;
         public static bool quit;
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -65,7 +65,7 @@ namespace UnityEngine
             foreach (Behaviour b in live) if (Live(b)) Send(b, "Update");
             foreach (Coroutine co in coroutines.ToArray())
             {
-                if (!Live(co.owner)) coroutines.Remove(co);
+                if (co.owner.destroyed || !co.owner.gameObject.activeInHierarchy) coroutines.Remove(co);
                 else if (co.steppedFrame < frameCount && Time.time >= co.resumeAt) Step(co);
             }
             foreach (Behaviour b in live) if (Live(b)) Send(b, "LateUpdate");
