@@ -101,16 +101,7 @@ namespace UnityEngine
         {
             get
             {
-                if (values == null)
-                {
-                    values = new Dictionary<string, string>();
-                    if (File.Exists(FilePath))
-                        foreach (string line in File.ReadAllLines(FilePath))
-                        {
-                            int tab = line.IndexOf('\t');
-                            if (tab > 0) values[line.Substring(0, tab)] = line.Substring(tab + 1);
-                        }
-                }
+                if (values == null) values = ReadPairs(FilePath);
                 return values;
             }
         }
@@ -131,12 +122,27 @@ namespace UnityEngine
             return Values.TryGetValue(key, out string s) ? s : defaultValue;
         }
 
-        public static void Save()
+        public static void Save() { WritePairs(FilePath, Values); }
+
+        // A file of "key<TAB>value" lines in the data folder; the iCloud stand-in keeps its store so too.
+        internal static Dictionary<string, string> ReadPairs(string path)
+        {
+            Dictionary<string, string> pairs = new Dictionary<string, string>();
+            if (File.Exists(path))
+                foreach (string line in File.ReadAllLines(path))
+                {
+                    int tab = line.IndexOf('\t');
+                    if (tab > 0) pairs[line.Substring(0, tab)] = line.Substring(tab + 1);
+                }
+            return pairs;
+        }
+
+        internal static void WritePairs(string path, Dictionary<string, string> pairs)
         {
             List<string> lines = new List<string>();
-            foreach (KeyValuePair<string, string> pair in Values) lines.Add(pair.Key + "\t" + pair.Value);
-            Directory.CreateDirectory(Application.persistentDataPath);
-            File.WriteAllLines(FilePath, lines);
+            foreach (KeyValuePair<string, string> pair in pairs) lines.Add(pair.Key + "\t" + pair.Value);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllLines(path, lines);
         }
     }
 

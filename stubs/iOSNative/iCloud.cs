@@ -72,7 +72,7 @@ public class iCloudManager : ISN_Singleton<iCloudManager>
 
     public void requestDataForKey(string key)
     {
-        Load().TryGetValue(key, out string value);
+        PlayerPrefs.ReadPairs(FilePath).TryGetValue(key, out string value);
         if (OnCloudDataReceivedAction != null) OnCloudDataReceivedAction(new iCloudData(key, value));
     }
 
@@ -81,25 +81,10 @@ public class iCloudManager : ISN_Singleton<iCloudManager>
     // A null value removes the key.
     public void setString(string key, string value)
     {
-        Dictionary<string, string> values = Load();
+        Dictionary<string, string> values = PlayerPrefs.ReadPairs(FilePath);
         if (value == null) values.Remove(key);
         else values[key] = value;
-        List<string> lines = new List<string>();
-        foreach (KeyValuePair<string, string> pair in values) lines.Add(pair.Key + "\t" + pair.Value);
-        Directory.CreateDirectory(Application.persistentDataPath);
-        File.WriteAllLines(FilePath, lines);
-    }
-
-    static Dictionary<string, string> Load()
-    {
-        Dictionary<string, string> values = new Dictionary<string, string>();
-        if (File.Exists(FilePath))
-            foreach (string line in File.ReadAllLines(FilePath))
-            {
-                int tab = line.IndexOf('\t');
-                if (tab > 0) values[line.Substring(0, tab)] = line.Substring(tab + 1);
-            }
-        return values;
+        PlayerPrefs.WritePairs(FilePath, values);
     }
 }
 
