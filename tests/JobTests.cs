@@ -191,8 +191,9 @@ public class JobTests : IDisposable
     public void CloudProgressCompletesLevelsAndAddsHints()
     {
         Directory.CreateDirectory(game.Data);
-        System.IO.File.WriteAllText(File("icloud.txt"), "lastcompletedlevel\t20\nearnedhintcheat\t3\ncamefromlitekey\t1\n");
-        string output = game.Play("page 2\nscreen\nicon 21\nclick Hint\nscreen\n");
+        System.IO.File.WriteAllText(File("icloud.txt"), "lastcompletedlevel\t20\nearnedhintcheat\t3\ncamefromlitekey\t1\ncompletedalllevelsrankkey\t5\n");
+        string output = game.Play("page 9\nscreen\npage 2\nscreen\nicon 21\nclick Hint\nscreen\n");
+        Assert.Contains("RankText: #5", GameRun.Screens(output)[0]);
         Assert.Contains("page 2: 13 completed, 14 completed, 15 completed, 16 completed, 17 completed, 18 completed, 19 completed, 20 completed, 21 open", output);
         Assert.Contains("HintsRemaining: HINTS REMAINING: 5", output);
         Assert.Contains("dimension1=Sim", output);

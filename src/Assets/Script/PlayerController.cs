@@ -247,6 +247,7 @@ public class PlayerController : MonoBehaviour {
             iCloudInitialized = true;
             iCloudManager.Instance.requestDataForKey(iCloudLastLevelKey);
             iCloudManager.Instance.requestDataForKey(iCloudFirstVersionKey);
+            iCloudManager.Instance.requestDataForKey(iCloudCompletedAllLevelsRankKey);
 
             if (!Singleton<MyApplication>.Instance.isLite) {
                 iCloudManager.Instance.requestDataForKey (iCloudCameFromLiteKey);
