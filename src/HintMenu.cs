@@ -116,7 +116,7 @@ public class HintMenu : MonoBehaviour
                 buyHintButtonText.text = "PROCESSING...";
             }
 
-            buyHintButtonImage.color = new Color(buyHintButtonImage.color.r, buyHintButtonImage.color.g, buyHintButtonImage.color.b, alpha); ;
+            buyHintButtonImage.color = new Color(buyHintButtonImage.color.r, buyHintButtonImage.color.g, buyHintButtonImage.color.b, alpha);
             buyHintButtonText.color = new Color(buyHintButtonText.color.r, buyHintButtonText.color.g, buyHintButtonText.color.b, alpha);
 
         }

@@ -113,7 +113,7 @@ public class PlayerController : MonoBehaviour {
 
     private void HandleGameSparksUserAuthenticated(string playerId) {
         int levelCompleted = GetLastLevelCompleted();
-        if (GetLastLevelCompleted () > 0) {
+        if (levelCompleted > 0) {
             // Update player's level completed
             SendLevelCompletedToGameSparks (levelCompleted);
         }

@@ -101,8 +101,7 @@ public class BoardManager : MonoBehaviour
 			{
 				if (x == -1 || x == board.width || y == -1 || y == board.height)
 				{
-					GameObject wallObjGameObject = null;
-					wallObjGameObject = Instantiate(wallPrefab) as GameObject;
+					GameObject wallObjGameObject = Instantiate(wallPrefab) as GameObject;
 					wallObjGameObject.transform.SetParent(wallsLayer);
 					BoardPosition positionComponent = wallObjGameObject.GetComponent<BoardPosition>();
 					if (positionComponent != null)
@@ -121,7 +120,7 @@ public class BoardManager : MonoBehaviour
 			}
 		}
 		
-		anchor.transform.localPosition = (Vector2)new Vector2((board.width-1)/-2f, (board.height-1)/-2f);
+		anchor.transform.localPosition = new Vector2((board.width-1)/-2f, (board.height-1)/-2f);
 	}
 
 	public Board GetBoardForLevel(Level level)

@@ -220,7 +220,6 @@ public class GameController : MonoBehaviour {
 			}
 		}
 		if (completed) { // completou o nivel
-			completed = true;
 			LevelCompleted();
 		}
 	}
@@ -265,11 +264,10 @@ public class GameController : MonoBehaviour {
 			bool isFirst = true;
 			for (int i = snapshots.Count-2; i < snapshots.Count; i++) {
 				Snapshot snapshot = snapshots[i];
-				string snapshotTemp = snapshot.ToSnapshotString();
 				if (!isFirst) {
 					intermediateSnapshot += "|";
 				}
-				intermediateSnapshot += snapshotTemp;
+				intermediateSnapshot += snapshot.ToSnapshotString();
 				isFirst = false;
 			}
 			Singleton<MyApplication>.Instance.logController.LogEvent("Solução",

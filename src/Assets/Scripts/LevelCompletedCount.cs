@@ -93,10 +93,9 @@ public class LevelCompletedCount : MonoBehaviour {
     }
 
     int PlayerCountForIndex(int aIndex) {
-        var count = 0;
         var level = Mathf.Min(aIndex * 12, Singleton<MyApplication>.Instance.levelsAvailable);
 
-        count = Singleton<MyApplication>.Instance.leaderboardController.GetPlayerCountForLevel(level);
+        var count = Singleton<MyApplication>.Instance.leaderboardController.GetPlayerCountForLevel(level);
 
         return count;
     }
