@@ -18,21 +18,21 @@ public class PlayButton : MonoBehaviour {
     }
 
     void Start() {
-        var onSelfClicked = GetComponent<MadSprite>();
-        if (onSelfClicked != null) {
+        var sprite = GetComponent<MadSprite>();
+        if (sprite != null) {
             // set actions
-            onSelfClicked.onMouseEnter += delegate(MadSprite s) {
-                onSelfClicked.AnimScaleTo(Vector3.one * 1.5f, 1f, MadiTween.EaseType.easeOutElastic);
+            sprite.onMouseEnter += delegate(MadSprite s) {
+                sprite.AnimScaleTo(Vector3.one * 1.5f, 1f, MadiTween.EaseType.easeOutElastic);
             };
-            onSelfClicked.onMouseExit += delegate(MadSprite s) {
-                onSelfClicked.AnimScaleTo(Vector3.one, 1f, MadiTween.EaseType.easeOutElastic);
+            sprite.onMouseExit += delegate(MadSprite s) {
+                sprite.AnimScaleTo(Vector3.one, 1f, MadiTween.EaseType.easeOutElastic);
             };
             MadSprite.Action lookAtLastUnlocked = delegate(MadSprite s) {
                 var lastUnlockedLevel = madLevelGridLayout.GetLastUnlockedIcon();
                 madLevelGridLayout.LookAtIconAnimate(lastUnlockedLevel);
             };
-            onSelfClicked.onTap = lookAtLastUnlocked;
-            onSelfClicked.onMouseDown += lookAtLastUnlocked;
+            sprite.onTap = lookAtLastUnlocked;
+            sprite.onMouseDown += lookAtLastUnlocked;
         }
     }
 
