@@ -168,7 +168,7 @@ public class Block : MonoBehaviour
 
 	private Vector2 GetMousePosition()
 	{
-		return (Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition);
+		return Camera.main.ScreenToWorldPoint(Input.mousePosition);
 	}
 
 	private Vector2 GetMovingDirectionFromPositions (Vector2 initialPos, Vector2 finalPos)
