@@ -155,6 +155,7 @@ public class JobTests : IDisposable
         System.IO.File.WriteAllText(File("gamesparks-players.txt"), "another 100\n");
         string output = game.Play(OpenCheat + "click Unlock99\nclick LevelSelect\n" + Level100 + "click Next\nscreen\nclick Back\npage 9\nscreen\n");
         string[] screens = GameRun.Screens(output);
+        Assert.DoesNotContain("EXCEPTION", output);
         Assert.Contains("scene: End", screens[0]);
         Assert.Contains("RankText: #1", screens[0]);
         Assert.Contains("scene: Level Select", screens[1]);

@@ -73,7 +73,7 @@ namespace UnityEngine
 
             foreach (Object obj in doomed.ToArray()) DestroyNow(obj);
             doomed.Clear();
-            while (pendingScene != null) LoadScene();
+            if (pendingScene != null) LoadScene();
             Time.time += Time.deltaTime;
         }
 

@@ -190,6 +190,9 @@ public class GameController : MonoBehaviour {
 
 	private void Update() {
 		CheckInputButtons();
+		if (level == null) {
+			return;
+		}
 		CheckScreenChanges();
 		if (!completed) {
 			CheckCompletion();
