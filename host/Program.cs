@@ -29,6 +29,7 @@ public static class Program
         Screen.width = 640;
         Screen.height = 1136;
         Screen.dpi = 326;
+        Application.platform = RuntimePlatform.IPhonePlayer;
         Scenes.Register(args.Contains("--lite"), args.Contains("--demo"), args.Contains("--ads"));
         MadLevel.LoadLevelByName("Level Select");
         Settle();

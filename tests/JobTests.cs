@@ -128,7 +128,7 @@ public class JobTests : IDisposable
     [Fact]
     public void RateStoresTheVersionAndOpensTheStore()
     {
-        Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.example.puzzlegame", game.Play("click Rate\n"));
+        Assert.Contains("OpenURL: https://itunes.apple.com/app/id0000000000", game.Play("click Rate\n"));
         Assert.Contains("RatedVersion\t1.0", System.IO.File.ReadAllText(File("playerprefs.txt")));
     }
 
@@ -171,7 +171,7 @@ public class JobTests : IDisposable
         string[] screens = GameRun.Screens(output);
         Assert.Contains("scene: Lite Message", screens[0]);
         Assert.Contains("OpenURL: https://itunes.apple.com/app/id0000000000", output);
-        Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.example.puzzlegame", output);
+        Assert.Contains("OpenURL: https://itunes.apple.com/app/id0000000000", output);
         Assert.Contains("action=Clicou em Subscribe", output);
         Assert.Contains("scene: Level Select", screens[1]);
         Assert.Contains("scene: Demo Message", game.Play(OpenCheat + "click Unlock100\nclick LevelSelect\nicon 40\nscreen\n", "--demo"));

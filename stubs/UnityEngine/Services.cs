@@ -28,6 +28,7 @@ namespace UnityEngine
         public static int targetFrameRate;
         public static string dataPath = "Assets";
         public static string persistentDataPath = ".";
+        public static RuntimePlatform platform;
 
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
         public static void Quit() { Engine.quit = true; }
@@ -39,6 +40,7 @@ namespace UnityEngine
     }
 
     public enum KeyCode { None, Escape, R }
+    public enum RuntimePlatform { Android, IPhonePlayer }
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch

@@ -9,7 +9,11 @@ public class Rate : MonoBehaviour {
 
     public void RateApp() {
         PlayerPrefs.SetString (PlayerRatedKey, Singleton<MyApplication>.Instance.version);
-        OpenAndroidRate();
+        if (Application.platform == RuntimePlatform.IPhonePlayer) {
+            OpenIOSRate();
+        } else {
+            OpenAndroidRate();
+        }
     }
 
     public bool HasRatedThisVersion() {
