@@ -133,6 +133,14 @@ public class JobTests : IDisposable
     }
 
     [Fact]
+    public void FacebookOpensItsAppWhenInstalledElseItsPage()
+    {
+        Assert.Contains("OpenURL: https://www.facebook.com/examplepuzzlegame", game.Play("click Facebook\n"));
+        Assert.Contains("OpenURL: fb://profile/000000000000000", game.Play("click Facebook\n",
+            before: type => type("IOSSharedApplication").GetMethod("InstallAppForTest").Invoke(null, new object[] { "fb" })));
+    }
+
+    [Fact]
     public void CheatSceneOpensAfter31ClicksAndItsButtonsWork()
     {
         string output = game.Play(OpenCheat.Substring(12) + "screen\nclick Cheat\nscreen\nclick AddHint\nclick ToggleDryRun\nclick Unlock11\nscreen\n"
@@ -171,7 +179,7 @@ public class JobTests : IDisposable
         string[] screens = GameRun.Screens(output);
         Assert.Contains("scene: Lite Message", screens[0]);
         Assert.Contains("OpenURL: https://itunes.apple.com/app/id0000000000", output);
-        Assert.Contains("OpenURL: https://itunes.apple.com/app/id0000000000", output);
+        Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.example.puzzlegame", output);
         Assert.Contains("action=Clicou em Subscribe", output);
         Assert.Contains("scene: Level Select", screens[1]);
         Assert.Contains("scene: Demo Message", game.Play(OpenCheat + "click Unlock100\nclick LevelSelect\nicon 40\nscreen\n", "--demo"));

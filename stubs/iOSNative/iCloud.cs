@@ -31,10 +31,21 @@ public class ISN_Result
 
 public class ISN_CheckUrlResult : ISN_Result { }
 
-public static class IOSSharedApplication
+public class IOSSharedApplication : ISN_Singleton<IOSSharedApplication>
 {
-    // Never fired: no URL is checked here.
+    // The URL schemes of the apps installed here: none, but for a test's own call.
+    static readonly HashSet<string> installed = new HashSet<string>();
+
     public static event Action<ISN_CheckUrlResult> OnUrlCheckResultAction;
+
+    public static void InstallAppForTest(string scheme) { installed.Add(scheme); }
+
+    // Answers whether an installed app opens the URL.
+    public void CheckUrl(string url)
+    {
+        bool opens = installed.Contains(url.Split(':')[0]);
+        if (OnUrlCheckResultAction != null) OnUrlCheckResultAction(new ISN_CheckUrlResult { IsSucceeded = opens });
+    }
 }
 
 public class iCloudData

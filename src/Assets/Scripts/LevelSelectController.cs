@@ -194,7 +194,11 @@ public class LevelSelectController : MonoBehaviour {
     #region Social
 
     public void LikeOnFacebook() {
-        Application.OpenURL("https://www.facebook.com/examplepuzzlegame");
+        if (Application.platform == RuntimePlatform.IPhonePlayer) {
+            IOSSharedApplication.Instance.CheckUrl("fb://");
+        } else {
+            Application.OpenURL("https://www.facebook.com/examplepuzzlegame");
+        }
     }
 
     void OnUrlCheckResultAction(ISN_CheckUrlResult result) {
