@@ -58,7 +58,7 @@ public class PackageCompletedController : MonoBehaviour {
         // save alpha
         currentBlockOutColor.a = blockOut.color.a;
         currentBlockInColor.a = blockIn.color.a;
-        currentNextColor.a = blockOut.color.a;
+        currentNextColor.a = next.color.a;
         // set color
         blockOut.color = currentBlockOutColor;
         blockIn.color = currentBlockInColor;
