@@ -47,6 +47,7 @@ public class TakeScreenshot : MonoBehaviour {
         RenderTexture.active = null;
         Destroy (rt);
         byte[] bytes = screenShot.EncodeToPNG ();
+        Destroy (screenShot);
         string filename = ScreenShotNameAndPath (resWidth, resHeight);
         File.WriteAllBytes (filename, bytes);
         Debug.Log (string.Format ("Took screenshot to: {0}", filename));
